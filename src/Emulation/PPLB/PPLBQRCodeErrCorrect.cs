@@ -1,0 +1,13 @@
+namespace BarcodePrinter_API.Emulation.PPLB
+{
+    /// <summary>
+    /// The letters L, M, Q and H are the QR error correction levels from lowest to highest.
+    /// </summary>
+    public enum PPLBQRCodeErrCorrect : byte
+    {
+        High_Density = (byte)'L',
+        Standard = (byte)'M',
+        High_Reliability = (byte)'Q',
+        Ultra_High_Reliability = (byte)'H'
+    }
+}
