@@ -349,8 +349,8 @@ namespace BarcodePrinter_API.Emulation.PPLB
         }
 
         /// <summary>
-        /// "*" is allowed in the name here, like DeleteStoreForm, but the command is buffered only
-        /// once.
+        /// "*" is allowed in the name here, like DeleteStoreForm, and as there the command is
+        /// buffered twice for any name other than exactly "*".
         /// </summary>
         public void DeleteStoreGraphic(string imagename)
         {
@@ -366,6 +366,10 @@ namespace BarcodePrinter_API.Emulation.PPLB
                 throw new BarcodePrinterIllegalArgumentException();
             }
             string buffer = String.Format(CultureInfo.InvariantCulture, "GK\"{0}\"\r\n", imagename);
+            if ("*" != imagename)
+            {
+                buffer += buffer;
+            }
             BarcodePrinter_API.Util.Out.CopyToBuffer(buffer, parent.queueBuf);
         }
 

@@ -85,9 +85,8 @@ public class PPLB_TextUtil {
             // members must hold valid character codes.
             cmdBuf += "," + System.Convert.ToChar(orient).ToString();       // rotation
             cmdBuf += "," + System.Convert.ToChar(font).ToString();     // font name
-            // The command takes height before width, which is the reverse of the parameter order.
-            cmdBuf += "," + heightMultiple.ToString();                    // height multiplier
             cmdBuf += "," + widthMultiple.ToString();                     // width multiplier
+            cmdBuf += "," + heightMultiple.ToString();                    // height multiplier
             cmdBuf += "," + __ConvertReverseImageCommand(reverseImage).ToString();
             // The opening quote, the raw data bytes and the closing quote are queued in three
             // separate writes. This lets the data bytes be copied as-is without being converted
@@ -126,8 +125,8 @@ public class PPLB_TextUtil {
             string cmdBuf = "A" + x.ToString() + "," + y.ToString();
             cmdBuf += "," + System.Convert.ToChar(orient).ToString();       // rotation
             cmdBuf += "," + System.Convert.ToChar(font).ToString();     // font name
-            cmdBuf += "," + heightMultiple.ToString();                    // height multiplier
             cmdBuf += "," + widthMultiple.ToString();                     // width multiplier
+            cmdBuf += "," + heightMultiple.ToString();                    // height multiplier
             cmdBuf += "," + __ConvertReverseImageCommand(reverseImage).ToString();
             cmdBuf += ",";
             Out.CopyToBuffer(cmdBuf, parent.queueBuf);

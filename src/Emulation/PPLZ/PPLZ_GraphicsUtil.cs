@@ -107,8 +107,8 @@ namespace BarcodePrinter_API.Emulation.PPLZ
             byte[] arrSrc;
             byte[] arrDes;
 
-            // Each run of characters emits at most a multiple-of-20 letter, a 1-19 letter and the
-            // character itself.
+            // Each run of characters emits one 'z' per full 400, a multiple-of-20 letter, a 1-19
+            // letter and the character itself, never more bytes than the run is long.
             byte[] arrDes_Compress_Data = new byte[BytesCountPerLine * 4];
 
             //two line buffers, current and previous, each with one extra byte at the end
@@ -169,6 +169,12 @@ namespace BarcodePrinter_API.Emulation.PPLZ
                             }
                             else
                             {
+                                // Repeat counts add up, so a run longer than 400 first
+                                // emits one 'z' (400) for each full 400.
+                                for (; countRpt > 400; countRpt -= 400)
+                                {
+                                    arrDes_Compress_Data[elemLength++] = (byte)'z';
+                                }
                                 // A run of 45 gives longchar 2 and shortchar 5, which emit 'h'
                                 // (0x67+1), 'K' (0x47+4) and then the character.
                                 int shortchar = countRpt % 20, longchar = countRpt / 20;
@@ -242,7 +248,7 @@ namespace BarcodePrinter_API.Emulation.PPLZ
                 using (MemoryStream ms = new MemoryStream())
                 {
                     // The ":B64:" prefix marks Base64 data, and the trailer is ':' plus the CRC-16
-                    // of the raw mono bytes as 4 uppercase hex digits.
+                    // of the Base64 text as 4 uppercase hex digits.
                     tmpString = ":B64:";
                     tmpArray = enc.GetBytes(tmpString);
                     ms.Write(tmpArray, 0, tmpArray.Length);
@@ -251,9 +257,8 @@ namespace BarcodePrinter_API.Emulation.PPLZ
                     tmpArray = enc.GetBytes(tmpString);
                     ms.Write(tmpArray, 0, tmpArray.Length);
 
-                    // The CRC is taken over the unencoded bytes, not over the Base64 text.
                     Crc16Ccitt crc16 = new Crc16Ccitt(InitialCrcValue.Zeros);
-                    ushort checksum = crc16.ComputeChecksum(monodata);
+                    ushort checksum = crc16.ComputeChecksum(tmpArray);
 
                     tmpString = String.Format(CultureInfo.InvariantCulture, ":{0:X4}", checksum);
                     tmpArray = enc.GetBytes(tmpString);
@@ -266,8 +271,8 @@ namespace BarcodePrinter_API.Emulation.PPLZ
 
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    // The ":Z64:" prefix marks compressed data; its CRC is over the compressed
-                    // block, header bytes included.
+                    // The ":Z64:" prefix marks compressed data; its CRC is over the Base64 text
+                    // of the compressed block, as for B64.
                     tmpString = ":Z64:";
                     tmpArray = enc.GetBytes(tmpString);
                     ms.Write(tmpArray, 0, tmpArray.Length);
@@ -295,7 +300,7 @@ namespace BarcodePrinter_API.Emulation.PPLZ
                         ms.Write(tmpArray, 0, tmpArray.Length);
 
                         Crc16Ccitt crc16 = new Crc16Ccitt(InitialCrcValue.Zeros);
-                        ushort checksum = crc16.ComputeChecksum(tmpBuffer);
+                        ushort checksum = crc16.ComputeChecksum(tmpArray);
 
                         tmpString = String.Format(CultureInfo.InvariantCulture, ":{0:X4}", checksum);
                         tmpArray = enc.GetBytes(tmpString);
@@ -360,18 +365,12 @@ namespace BarcodePrinter_API.Emulation.PPLZ
             {
                 case PPLZDataFormat.Hex:
                 case PPLZDataFormat.Hex_Compressed:
-                    // In the "A" (ASCII) form, both counts are the raw mono byte count; the hex
-                    // text itself is longer.
-                    out_str = String.Format(CultureInfo.InvariantCulture, "^FO{0},{1}^GF{2},{3},{4},{5},",
-                        x, y, "A", orignial_data.Length, orignial_data.Length, BytesCountPerLine);
-                    break;
-
                 case PPLZDataFormat.Base64:
                 case PPLZDataFormat.Base64_LZ77:
-                    // In the "C" form, the first count is the length of the encoded text including
-                    // its prefix and CRC trailer, and the second is the raw mono size.
+                    // In the "A" (ASCII) form, both counts are the raw mono byte count; the hex
+                    // text itself is longer. B64 and Z64 data stand in for the hex in this form.
                     out_str = String.Format(CultureInfo.InvariantCulture, "^FO{0},{1}^GF{2},{3},{4},{5},",
-                        x, y, "C", formated_data.Length, orignial_data.Length, BytesCountPerLine);
+                        x, y, "A", orignial_data.Length, orignial_data.Length, BytesCountPerLine);
                     break;
             }
 
