@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace BarcodePrinter_API.Util
 {
@@ -10,41 +11,17 @@ namespace BarcodePrinter_API.Util
     {
         internal static bool IsLetterOrDigit(string text)
         {
-            if (String.IsNullOrEmpty(text))
-                return false;
-
-            foreach (char c in text)
-            {
-                if (!Char.IsLetterOrDigit(c))
-                    return false;
-            }
-            return true;
+            return !String.IsNullOrEmpty(text) && text.All(Char.IsLetterOrDigit);
         }
 
         internal static bool IsDigit(string text)
         {
-            if (String.IsNullOrEmpty(text))
-                return false;
-
-            foreach (char c in text)
-            {
-                if (!Char.IsDigit(c))
-                    return false;
-            }
-            return true;
+            return !String.IsNullOrEmpty(text) && text.All(Char.IsDigit);
         }
 
         internal static bool IsPrintable(string text)
         {
-            if (String.IsNullOrEmpty(text))
-                return false;
-
-            foreach (char c in text)
-            {
-                if (Char.IsControl(c))
-                    return false;
-            }
-            return true;
+            return !String.IsNullOrEmpty(text) && !text.Any(Char.IsControl);
         }
     }
 }

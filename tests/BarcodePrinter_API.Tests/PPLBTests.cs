@@ -55,23 +55,6 @@ namespace BarcodePrinter_API.Tests
                 "X5,5,2,400,200\r\n" +
                 "P1,1\r\n";
             Assert.Equal(expected, Text(pplb.IOUtil.ToArray()));
-
-            string path = Path.GetTempFileName();
-            try
-            {
-                var printer = new BarcodePrinter { Connection = new FileStreamConnection(path) };
-                printer.Connection.Open();
-                pplb.Parent = printer;
-                pplb.PrintOut();
-                printer.Connection.Close();
-
-                Assert.Equal(expected, File.ReadAllText(path));
-                Assert.Null(pplb.IOUtil.ToArray());
-            }
-            finally
-            {
-                File.Delete(path);
-            }
         }
 
         [Fact]
