@@ -167,11 +167,6 @@ namespace BarcodePrinter_API.Comm
 
     public bool IsAsync { get; internal set; }
 
-    public string DevicePath
-    {
-      get { return m_devicePath; }
-    }
-
     #endregion Properties
 
     #region Overridden Methods
