@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace BarcodePrinter_API.Util
 {
     internal static class ArrayExtensions
@@ -15,15 +17,7 @@ namespace BarcodePrinter_API.Util
         /// </summary>
         internal static bool ArraysEqual(this byte[] array, byte[] other)
         {
-            if (array.Length != other.Length)
-                return false;
-
-            for (int i = 0; i < array.Length; i++)
-            {
-                if (array[i] != other[i])
-                    return false;
-            }
-            return true;
+            return array.SequenceEqual(other);
         }
     }
 }
