@@ -28,8 +28,6 @@ static class Program
             return 2;
         }
 
-        // Finite timeouts: Mono's TcpClient refuses the library's default of -1 (infinite).
-        connection.WriteTimeout = connection.ReadTimeout = 10000;
         var printer = new BarcodePrinter { Connection = connection };
         byte[] text = Encoding.ASCII.GetBytes("BarcodePrinter_API"), code = Encoding.ASCII.GetBytes("12345678");
         IEmulation label;

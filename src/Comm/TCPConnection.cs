@@ -36,13 +36,13 @@ namespace BarcodePrinter_API.Comm
         {
             get => m_writeTimeout;
             // The value is stored so that Open can apply it to a client created later. If a client
-            // already exists it is applied at once; -1 means no timeout.
+            // already exists it is applied at once; -1 means no timeout, which the client takes as 0.
             set
             {
                 m_writeTimeout = value;
                 if (m_tcpClient != null)
                 {
-                    m_tcpClient.SendTimeout = value;
+                    m_tcpClient.SendTimeout = (value == InfiniteTimeout) ? 0 : value;
                 }
             }
         }
@@ -55,7 +55,7 @@ namespace BarcodePrinter_API.Comm
                 m_readTimeout = value;
                 if (m_tcpClient != null)
                 {
-                    m_tcpClient.ReceiveTimeout = value;
+                    m_tcpClient.ReceiveTimeout = (value == InfiniteTimeout) ? 0 : value;
                 }
             }
         }
@@ -498,8 +498,8 @@ namespace BarcodePrinter_API.Comm
             {
                 // The socket family must match Address or the connect fails.
                 m_tcpClient = new TcpClient(Address.AddressFamily);
-                m_tcpClient.SendTimeout = WriteTimeout;
-                m_tcpClient.ReceiveTimeout = ReadTimeout;
+                m_tcpClient.SendTimeout = (WriteTimeout == InfiniteTimeout) ? 0 : WriteTimeout;
+                m_tcpClient.ReceiveTimeout = (ReadTimeout == InfiniteTimeout) ? 0 : ReadTimeout;
                 // Turning off Nagle's algorithm sends short printer commands at once instead of
                 // holding them to combine with later data.
                 m_tcpClient.Client.NoDelay = true;

@@ -44,17 +44,6 @@ namespace BarcodePrinter_API.Tests
     {
         private static readonly TimeSpan Deadline = TimeSpan.FromSeconds(10);
 
-        /// <summary>
-        /// TCPConnection.Open copies the timeouts into TcpClient.SendTimeout/ReceiveTimeout; Mono
-        /// rejects the default InfiniteTimeout (-1) there with ArgumentException, which Open
-        /// reports as BarcodePrinterGeneralException. Finite values let Open reach the connect.
-        /// </summary>
-        private static void UseFiniteTimeouts(IPrinterConnection connection)
-        {
-            connection.WriteTimeout = (int)Deadline.TotalMilliseconds;
-            connection.ReadTimeout = (int)Deadline.TotalMilliseconds;
-        }
-
         // Job 8: a TcpListener plays the printer; it gets the label and answers a status string.
         [Fact]
         public void Tcp_PrintsPplzLabel_AndReadsPrinterAnswer()
@@ -85,9 +74,10 @@ namespace BarcodePrinter_API.Tests
                     }
                 });
 
-                // Finite timeouts: under Mono, Open fails with the default -1 (see UseFiniteTimeouts).
-                UseFiniteTimeouts(printer.Connection);
+                // The default timeouts (InfiniteTimeout), as a caller leaves them; set again on the
+                // open connection, they reach its client too.
                 printer.Connection.Open();
+                printer.Connection.WriteTimeout = printer.Connection.ReadTimeout = TCPConnection.InfiniteTimeout;
                 z.PrintOut();
 
                 Assert.True(printerSide.Wait(Deadline), "printer side did not receive the label");
@@ -175,7 +165,6 @@ namespace BarcodePrinter_API.Tests
             probe.Stop();
 
             var tcp = new TCPConnection("127.0.0.1", port);
-            UseFiniteTimeouts(tcp);
             Assert.Throws<BarcodePrinterConnectionException>(() => tcp.Open());
             Assert.False(tcp.IsConnected);
 
