@@ -75,6 +75,7 @@ namespace BarcodePrinter_API.Comm
         public void Dispose()
         {
             mut.Close();
+            dataEvent.Close();
             queueBuf.Clear();
         }
 
@@ -104,7 +105,7 @@ namespace BarcodePrinter_API.Comm
             // The queue, its read index and the byte total change together under the mutex, so a
             // reader never sees a chunk without its count.
             mut.WaitOne();
-            Util.Out.CopyToBuffer(array, 0, count, queueBuf);
+            Util.Out.CopyToBuffer(array, offset, count, queueBuf);
             queueBuftotalAvailable += count;
             dataEvent.Set();
             mut.ReleaseMutex();

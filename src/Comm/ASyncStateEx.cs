@@ -182,9 +182,9 @@ namespace BarcodePrinter_API.Comm
 
         public bool IsInactiveEx()
         {
-            // Exchanging the field with its own value serves as an atomic read. Any value other
-            // than Active counts as inactive.
-            int result = Interlocked.Exchange(ref m_active, m_active);
+            // Comparing with Inactive and writing Inactive back serves as an atomic read that never
+            // changes the state. Any value other than Active counts as inactive.
+            int result = Interlocked.CompareExchange(ref m_active, Inactive, Inactive);
             return ((result != Active) ? true : false);
         }
 

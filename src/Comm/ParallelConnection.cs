@@ -162,15 +162,16 @@ namespace BarcodePrinter_API.Comm
     private void ThrowException()
     {
       // A device I/O error becomes IOException so callers wrap it as a connection error; all other
-      // codes become a general error.
-      if (ERROR_IO_DEVICE == Kernel32Declarations.GetLastError())
+      // codes become a general error. The code is the one CreateFile left, saved by the runtime.
+      int error = Marshal.GetLastWin32Error();
+      if (ERROR_IO_DEVICE == error)
       {
         throw new IOException();
       }
       else
       {
-        throw new BarcodePrinterGeneralException("GetLastError=" + Kernel32Declarations.GetLastError().ToString(),
-          new Win32Exception((int)Kernel32Declarations.GetLastError()));
+        throw new BarcodePrinterGeneralException("GetLastError=" + error.ToString(),
+          new Win32Exception(error));
       }
     }
 

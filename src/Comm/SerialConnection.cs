@@ -307,10 +307,13 @@ namespace BarcodePrinter_API.Comm
                     if (IsConnected)
                     {
                         // There may still be data in the output buffer let's wait for it to be output
+                        // The wait ends after 500 ms without progress, so a long job still draining
+                        // at a low baud rate is not cut off.
                         while (0 != m_serialPort.BytesToWrite && i < 5)
                         {
+                            int pending = m_serialPort.BytesToWrite;
                             Thread.Sleep(100);
-                            ++i;
+                            i = (m_serialPort.BytesToWrite < pending) ? 0 : i + 1;
                         }
                         m_serialPort.DiscardInBuffer();
                         m_serialPort.DiscardOutBuffer();
@@ -542,8 +545,9 @@ namespace BarcodePrinter_API.Comm
                 {
                     // Writes no more than the free space left in the driver's write buffer. For
                     // example, WriteBufferSize 2048 with 1500 bytes still pending gives a chunk of
-                    // 548 bytes, or less if fewer bytes remain in the request.
-                    int size = Math.Min(m_serialPort.WriteBufferSize - m_serialPort.BytesToWrite, count - written);
+                    // 548 bytes, or less if fewer bytes remain in the request. With the buffer full
+                    // one byte is written, so the write waits for room within WriteTimeout.
+                    int size = Math.Min(Math.Max(1, m_serialPort.WriteBufferSize - m_serialPort.BytesToWrite), count - written);
                     m_serialPort.Write(array, offset + written, size);
                     written += size;
                 }

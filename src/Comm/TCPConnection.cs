@@ -372,9 +372,9 @@ namespace BarcodePrinter_API.Comm
                     readState.ActiveEx();
                     var netStream = readState.Stream as System.Net.Sockets.NetworkStream;
                     var asyncResult = netStream.BeginRead(readState.Buffer, 0, readState.Buffer.Length, conn.m_asyncReadCallback, readState);
-                    // The infinite wait ends either when the callback fires or when Dispose calls
-                    // Interrupt. Interrupt raises ThreadInterruptedException, which the catch
-                    // below records.
+                    // The infinite wait ends either when the callback sets the event or when
+                    // Dispose calls Interrupt. Interrupt raises ThreadInterruptedException, which
+                    // the catch below records.
                     var success = readState.ManualEvent.WaitOne(InfiniteTimeout, true);
                     Debug.Assert(success);
                     if (!asyncResult.IsCompleted)
@@ -446,12 +446,13 @@ namespace BarcodePrinter_API.Comm
             // Same pattern as the write callback. A 0-byte result from a remote close queues
             // nothing.
             ASyncStateEx readState = null;
+            int bytesRead = -1;
             try
             {
                 readState = (ASyncStateEx)asyncResult.AsyncState;
                 if (readState.Stream is NetworkStream netStream && netStream.CanRead)
                 {
-                    int bytesRead = netStream.EndRead(asyncResult);
+                    bytesRead = netStream.EndRead(asyncResult);
                     if (bytesRead > 0)
                     {
                         readState.SendDataToQueue(readState.Buffer, 0, bytesRead);
@@ -470,7 +471,10 @@ namespace BarcodePrinter_API.Comm
                 if (readState != null)
                 {
                     readState.InactiveEx();
-                    readState.ManualEvent.Set();
+                    // After a remote close the reader thread is not woken to read again: it waits
+                    // until Dispose interrupts it.
+                    if (bytesRead != 0)
+                        readState.ManualEvent.Set();
                 }
             }
         }
@@ -493,6 +497,10 @@ namespace BarcodePrinter_API.Comm
 		{
             // Open the actual internal socket based on the information that was 
             // stored within the constructor (i.e. address and port)
+            if (m_tcpClient != null)
+            {
+                throw new BarcodePrinterConnectionException();
+            }
             bool success = false;
             try
             {

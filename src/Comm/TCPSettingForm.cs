@@ -188,17 +188,19 @@ namespace BarcodePrinter_API.Comm
                         listView_Address.BeginUpdate();
                         int i;
                         for (i = 0; i < AddressList.Count(); i++ ) {
+                            // The key is the address plus ":" plus the port in invariant digits,
+                            // the same form Add and Delete build. A lookup matches only when both
+                            // strings agree exactly. A repeated pair is dropped, as Add drops it.
+                            key = AddressList[i].Address + ":" + AddressList[i].Port.ToString(CultureInfo.InvariantCulture);
+                            if (_addressListTables.ContainsKey(key))
+                                continue;
+
                             item = new ListViewItem();
                             item.Text = AddressList[i].Address;
                             item.Checked = AddressList[i].Checked;
                             item.SubItems.Add(AddressList[i].Port.ToString(CultureInfo.InvariantCulture));
 
                             listView_Address.Items.Add(item);
-
-                            // The key is the address plus ":" plus the port in invariant digits,
-                            // the same form Add and Delete build. A lookup matches only when both
-                            // strings agree exactly.
-                            key = AddressList[i].Address + ":" + AddressList[i].Port.ToString(CultureInfo.InvariantCulture);
                             _addressListTables.Add(key, item);
                         }
                         listView_Address.EndUpdate();
@@ -270,9 +272,10 @@ namespace BarcodePrinter_API.Comm
                 text = text.Remove(com.SelectionStart, com.SelectionLength);
                 text = text.Insert(com.SelectionStart, e.KeyChar.ToString(CultureInfo.InvariantCulture));
 
-                int intText = Convert.ToInt32(text, 10);
-
-                if (0 <= intText && intText <= ushort.MaxValue)
+                // Text that is not a number, such as pasted letters or too many digits, refuses
+                // the key.
+                int intText;
+                if (int.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture, out intText) && intText <= ushort.MaxValue)
                     e.Handled = false;
                 else
                     e.Handled = true;
@@ -329,6 +332,8 @@ namespace BarcodePrinter_API.Comm
             if (!IPAddress.None.Equals(ipAddress)) {
                 ipAddressControl.Text = TCPConnection.IPAddressNonTransitional(true, ipAddress);
             }
+            // The port is written back without leading zeros, so "09100" and "9100" give one key.
+            comboBox_Port.Text = Convert.ToInt32(comboBox_Port.Text, 10).ToString(CultureInfo.InvariantCulture);
             string key = ipAddressControl.Text + ":" + comboBox_Port.Text;
 
             // A repeated address:port pair is dropped without a message.

@@ -125,9 +125,10 @@ namespace BarcodePrinter_API.Comm {
 					item.SubItems.Add(targets[i]);
 					this.listView_DeviceInfo.Items.Add(item);
 				}
-				this.listView_DeviceInfo.EndUpdate();
 			} catch {
 			} finally {
+				// Ended here so that a failure partway through enumeration still lets the list repaint.
+				this.listView_DeviceInfo.EndUpdate();
 				// count ends as the index of the last item, so -1 means an empty list. With no
 				// match the first item is selected; with duplicate matches the last wins.
 				int index = 0, count = -1;

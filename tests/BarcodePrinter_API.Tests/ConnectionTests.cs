@@ -97,6 +97,12 @@ namespace BarcodePrinter_API.Tests
                 }
                 Assert.Equal(Encoding.ASCII.GetString(answer), Encoding.ASCII.GetString(reply.ToArray()));
 
+                // The printer has closed its side: the reader stops reading instead of spinning.
+                TimeSpan cpu = System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime;
+                System.Threading.Thread.Sleep(500);
+                cpu = System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime - cpu;
+                Assert.True(cpu.TotalMilliseconds < 200, $"{cpu.TotalMilliseconds} ms of CPU in 500 ms after the printer closed");
+
                 var watch = System.Diagnostics.Stopwatch.StartNew();
                 printer.Connection.Close();
                 Assert.False(printer.Connection.IsConnected);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BarcodePrinter_API.Comm;
@@ -22,21 +23,32 @@ namespace BarcodePrinter_API.Tests
         {
         }
 
-        // Job 13: address and port typed and confirmed; later typing then Cancel keeps them.
+        // Job 13: address and port typed and confirmed; later typing then Cancel keeps them. A
+        // repeated pair in the given list is shown once; a digit typed after pasted letters in
+        // the port box is refused.
         [Fact]
         public void TcpDialog_OkReturnsTypedValues_CancelKeepsThem()
         {
             var dialog = new TCPDialog();
+            dialog.AddressList = new[] { "10.0.0.1", "10.0.0.1", "10.0.0.2" }
+                .Select(a => new TCPDialog.TCPListItem { Address = a, Port = 9100, Checked = true }).ToArray();
 
             DialogResult result = ShowAndDrive(dialog, form =>
             {
                 Find<MaskedTextBox>(form, "ipAddressControl").Text = "127.0.0.1";
-                Find<ComboBox>(form, "comboBox_Port").Text = "6101";
+                ComboBox port = Find<ComboBox>(form, "comboBox_Port");
+                port.Text = "port";
+                port.SelectionStart = port.Text.Length;
+                var key = new KeyPressEventArgs('1');
+                typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(port, new object[] { key });
+                Assert.True(key.Handled, "the digit was let through");
+                port.Text = "6101";
                 Find<Button>(form, "button_OK").PerformClick();
             });
             Assert.Equal(DialogResult.OK, result);
             Assert.Equal("127.0.0.1", dialog.Address);
             Assert.Equal(6101, dialog.Port);
+            Assert.Equal(new[] { "10.0.0.1:9100", "10.0.0.2:9100" }, dialog.AddressList.Select(a => a.Address + ":" + a.Port));
 
             result = ShowAndDrive(dialog, form =>
             {
