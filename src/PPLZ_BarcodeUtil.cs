@@ -315,9 +315,8 @@ namespace BarcodePrinter_API
                     // Code 128 data starting with ">9" is rewritten: the two marker bytes pass
                     // through and every later byte becomes a two-digit number. Bytes 0x20..0x5F
                     // map to 0..63, so 'A' (0x41) becomes "33"; every other byte gets 0x40 added,
-                    // so 0x0D becomes "77". data[1] is read without a length check, so one-byte
-                    // Code 128 data that is exactly ">" goes out of range here.
-                    if ('C' == __type && (0x3E == data[0] && 0x39 == data[1])) //if data start with ">9"
+                    // so 0x0D becomes "77". One-byte data such as ">" is sent as it is.
+                    if ('C' == __type && (1 < data.Length && 0x3E == data[0] && 0x39 == data[1])) //if data start with ">9"
                     {
                         int i, ch;
                         string __lcmd = "";
@@ -390,8 +389,8 @@ namespace BarcodePrinter_API
                         BarcodePrinter_API.Util.LogFile.Append(__info);
                     }
 
-                    if (x < 0 || x > PPLZ.MAX_LABEL_WH || y < 0 || y > PPLZ.MAX_LABEL_WH || service < 0 || service > 1000 ||
-                         country < 0 || country > 1000 || null == data || 0 == data.Length)
+                    if (x < 0 || x > PPLZ.MAX_LABEL_WH || y < 0 || y > PPLZ.MAX_LABEL_WH || service < 0 || service > 999 ||
+                         country < 0 || country > 999 || null == data || 0 == data.Length)
                         throw new BarcodePrinterIllegalArgumentException(); //force exit
                     if (!Enum.IsDefined(typeof(PPLZMaxiCodeMode), mode))
                         throw new BarcodePrinterIllegalArgumentException(); //force exit 
@@ -417,8 +416,7 @@ namespace BarcodePrinter_API
                     //execute
                     __cmd += "^FD"; //format : ^FD
                     // Service and country are padded to three digits, so 7 and 840 become
-                    // "007840". The 1000 allowed by the range check would take four digits and
-                    // break that fixed width.
+                    // "007840". The range check keeps both to three digits.
                     __cmd += service.ToString("000", CultureInfo.InvariantCulture) + country.ToString("000", CultureInfo.InvariantCulture) + zipcode;
                     BarcodePrinter_API.Util.Out.CopyToBuffer(__cmd, parent.queueBuf); //add command:^FD
                     BarcodePrinter_API.Util.Out.CopyToBuffer(data, 0x00, data.Length, parent.queueBuf); //add data field

@@ -45,14 +45,15 @@ namespace BarcodePrinter_API.Tests
             pplb.GraphicsUtil.PrintBox(5, 5, 400, 200, 2);
             pplb.SetUtil.SetPrintOut(1, 1);
 
-            // The A command takes the width multiplier (2) before the height multiplier (1).
+            // The A command takes the width multiplier (2) before the height multiplier (1); the X
+            // command takes the box's end positions, 5 + 400 and 5 + 200.
             const string expected =
                 "N\r\nQ400,24\r\nq800\r\n" +
                 "A10,20,0,3,2,1,N,\"HELLO\"\r\n" +
                 "B10,60,0,1,2,4,80,B,\"12345\"\r\n" +
                 "b300,60,Q,m2,s4,eM,\"QR\"\r\n" +
                 "LO10,160,300,3\r\n" +
-                "X5,5,2,400,200\r\n" +
+                "X5,5,2,405,205\r\n" +
                 "P1,1\r\n";
             Assert.Equal(expected, Text(pplb.IOUtil.ToArray()));
         }

@@ -274,8 +274,8 @@ if( LogFile.Enabled )
 }
             if( ! ( ( x >= 0 && x <= PPLB.MAX_LABEL_WH ) &&
                     ( y >= 0 && y <= PPLB.MAX_LABEL_WH ) &&
-                    ( ( service >= 0 && service <= 1000 ) ) &&
-                    ( ( country >= 0 && country <= 1000 ) ) &&
+                    ( ( service >= 0 && service <= 999 ) ) &&
+                    ( ( country >= 0 && country <= 999 ) ) &&
                     ( data != null && data.Length != 0 ) ) )
                 throw new BarcodePrinterIllegalArgumentException();
 
@@ -301,8 +301,8 @@ if( LogFile.Enabled )
             buf += ",M,m" + Convert.ToChar( mode ).ToString();
             buf += ",\"";
             // Service and country are padded to three digits with the invariant culture. For
-            // example, service 5 and country 840 give "005,840". The range check caps both at
-            // 1000, and 1000 is written as four digits.
+            // example, service 5 and country 840 give "005,840". The range check keeps both to
+            // three digits.
             buf += service.ToString("000", System.Globalization.CultureInfo.InvariantCulture) + "," +
                     country.ToString("000", System.Globalization.CultureInfo.InvariantCulture) + "," +
                     zipcode + ",";

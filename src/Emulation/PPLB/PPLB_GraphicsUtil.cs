@@ -141,9 +141,9 @@ namespace BarcodePrinter_API.Emulation.PPLB
             }
 
             // Argument order differs from the parameter order: thickness comes before width and
-            // height.
+            // height, which the command takes as the end positions x + width and y + height.
             string buffer = String.Format(CultureInfo.InvariantCulture, "X{0},{1},{2},{3},{4}\r\n",
-                            x, y, thickness, width, height);
+                            x, y, thickness, x + width, y + height);
             BarcodePrinter_API.Util.Out.CopyToBuffer(buffer, parent.queueBuf);
         }
 

@@ -204,7 +204,7 @@ namespace BarcodePrinter_API.Emulation.PPLZ
                         }
                         //end of loop
 
-                        if (elemLength / counta < 0.9)
+                        if ((double)elemLength / counta < 0.9)
                         {
                             // Otherwise the row is written as plain hex of counta characters, with
                             // no repeat letters.
