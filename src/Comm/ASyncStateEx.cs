@@ -108,9 +108,9 @@ namespace BarcodePrinter_API.Comm
                 try
                 {
                     // Each chunk is copied, so the caller may reuse its array after the call.
-                    byte[] ncode = new byte[len];
-                    Array.Copy(src, index, ncode, 0, len);
-                    queue.Enqueue(ncode);
+                    byte[] chunk = new byte[len];
+                    Array.Copy(src, index, chunk, 0, len);
+                    queue.Enqueue(chunk);
                 }
                 catch
                 {
@@ -124,9 +124,9 @@ namespace BarcodePrinter_API.Comm
         /// 6, the first chunk is dequeued, 1 byte is read from the second, and offset becomes 1. An
         /// empty queue returns 0.
         /// </summary>
-        private int ReadFromQueue(byte[] dec, int index, int len, Queue queue, ref Int32 offset)
+        private int ReadFromQueue(byte[] destination, int index, int len, Queue queue, ref Int32 offset)
         {
-            if (dec == null || len == 0)
+            if (destination == null || len == 0)
             {
                 return 0;
             }
@@ -137,13 +137,13 @@ namespace BarcodePrinter_API.Comm
                     int read, total = 0;
                     while (queue.Count != 0)
                     {
-                        byte[] nCode = (byte[])queue.Peek();
-                        read = Math.Min(nCode.Length - offset, len);
-                        Array.Copy(nCode, offset, dec, index, read);
+                        byte[] chunk = (byte[])queue.Peek();
+                        read = Math.Min(chunk.Length - offset, len);
+                        Array.Copy(chunk, offset, destination, index, read);
                         total += read;
                         // A chunk is dequeued only once its last byte is read. A partly read chunk
                         // stays at the head and the loop stops.
-                        if (nCode.Length == read + offset)
+                        if (chunk.Length == read + offset)
                         {
                             queue.Dequeue();
                             offset = 0;
@@ -172,20 +172,19 @@ namespace BarcodePrinter_API.Comm
         {
             // The state changes only from Inactive to Active. If it is already Active, nothing
             // happens.
-            int oldState = Interlocked.CompareExchange(ref m_active, Active, Inactive);
+            Interlocked.CompareExchange(ref m_active, Active, Inactive);
         }
 
         public void InactiveEx()
         {
-            int oldState = Interlocked.CompareExchange(ref m_active, Inactive, Active);
+            Interlocked.CompareExchange(ref m_active, Inactive, Active);
         }
 
         public bool IsInactiveEx()
         {
             // Comparing with Inactive and writing Inactive back serves as an atomic read that never
             // changes the state. Any value other than Active counts as inactive.
-            int result = Interlocked.CompareExchange(ref m_active, Inactive, Inactive);
-            return ((result != Active) ? true : false);
+            return Interlocked.CompareExchange(ref m_active, Inactive, Inactive) != Active;
         }
 
         public void SendDataToQueue(byte[] array, int offset, int count)

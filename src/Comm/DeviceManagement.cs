@@ -69,9 +69,7 @@ namespace BarcodePrinter_API.Comm
                 IntPtr pDevicePathName = new IntPtr(deviceDetailDataBuffer.ToInt64() + 4);
                 // The path is read up to its terminating NUL, so the unused tail of the buffer is
                 // ignored.
-                String devicePathName = Marshal.PtrToStringUni(pDevicePathName);
-
-                return devicePathName;
+                return Marshal.PtrToStringUni(pDevicePathName);
             }
             finally
             {
@@ -188,31 +186,31 @@ namespace BarcodePrinter_API.Comm
             ref DeviceManagementApiDeclarations.SP_DEVINFO_DATA deviceInfoData, uint property)
         {
             uint regType;
-            String description = GetRegistryProperty(deviceInfoSet, ref deviceInfoData, property, out regType);
+            String value = GetRegistryProperty(deviceInfoSet, ref deviceInfoData, property, out regType);
             // A property of any type other than REG_SZ is treated as absent. This keeps binary or
             // multi-string data out of text fields.
             if (regType != DeviceManagementApiDeclarations.REG_SZ) {
-                description = null;
+                value = null;
             }
-            return description;
+            return value;
         }
         internal static String[] GetDeviceMultiStringProperty(IntPtr deviceInfoSet,
             ref DeviceManagementApiDeclarations.SP_DEVINFO_DATA deviceInfoData, uint property)
         {
             uint regType;
-            String description = GetRegistryProperty(deviceInfoSet, ref deviceInfoData, property, out regType);
+            String value = GetRegistryProperty(deviceInfoSet, ref deviceInfoData, property, out regType);
             if (regType != DeviceManagementApiDeclarations.REG_MULTI_SZ) {
-                description = null;
+                value = null;
             }
             // An absent or mistyped property gives an empty array, not null, so the caller's
             // foreach runs zero times.
-            if (description == null) {
+            if (value == null) {
                 return new String[0];
             }
 
             // REG_MULTI_SZ holds NUL-separated strings. Removing empty entries discards the list's
             // final extra NUL. For example, "A\0B\0" becomes two IDs.
-            return description.Split(new char[] { '\0' }, StringSplitOptions.RemoveEmptyEntries);
+            return value.Split(new char[] { '\0' }, StringSplitOptions.RemoveEmptyEntries);
         }
         /// <summary>
         /// Only usbser devices whose path contains one of these fragments are accepted. Matching is
@@ -268,11 +266,9 @@ namespace BarcodePrinter_API.Comm
                 {
                     // Each group is exactly four hex digits, so the value always fits in a ushort.
                     // For example, "03EB" parses to 0x03EB.
-                    ushort VID = ushort.Parse(match.Groups[1].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
-                    ushort PID = ushort.Parse(match.Groups[2].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
                     details.HardwareID = id;
-                    details.VID = VID;
-                    details.PID = PID;
+                    details.VID = ushort.Parse(match.Groups[1].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
+                    details.PID = ushort.Parse(match.Groups[2].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
                     hardwareIDParsed = true;
                     break;
                 }
@@ -354,26 +350,25 @@ namespace BarcodePrinter_API.Comm
         /// </summary>
         public static String GetNotifyMessageDeviceName(Message m, Guid checkGuid)
         {
-            var s = new DeviceManagementApiDeclarations.DEV_BROADCAST_HDR();
+            var header = new DeviceManagementApiDeclarations.DEV_BROADCAST_HDR();
             // Only the common header is read first. The header's device type decides which larger
             // layout lParam really points to.
-            Marshal.PtrToStructure(m.LParam, s);
-            if (s.dbch_devicetype == DeviceManagementApiDeclarations.DBT_DEVTYP_DEVICEINTERFACE)
+            Marshal.PtrToStructure(m.LParam, header);
+            if (header.dbch_devicetype == DeviceManagementApiDeclarations.DBT_DEVTYP_DEVICEINTERFACE)
             {
                 // The name length is the reported total size minus the fixed struct size. Because
                 // the fixed struct's size already covers part of the name field, devicePathSize is
                 // the byte count of the rest of the name.
-                int devicePathSize = Convert.ToInt32(s.dbch_size - Marshal.SizeOf(typeof(DeviceManagementApiDeclarations.DEV_BROADCAST_DEVICEINTERFACE)));
+                int devicePathSize = Convert.ToInt32(header.dbch_size - Marshal.SizeOf(typeof(DeviceManagementApiDeclarations.DEV_BROADCAST_DEVICEINTERFACE)));
 
-                var oldin = new DeviceManagementApiDeclarations.DEV_BROADCAST_DEVICEINTERFACE_1();
-                Marshal.PtrToStructure(m.LParam, oldin);
+                var deviceInterface = new DeviceManagementApiDeclarations.DEV_BROADCAST_DEVICEINTERFACE_1();
+                Marshal.PtrToStructure(m.LParam, deviceInterface);
                 // Guid.Empty means any interface class is accepted. Otherwise a notification for
                 // another class gives null.
-                if (Guid.Empty != checkGuid && oldin.dbcc_classguid != checkGuid)
+                if (Guid.Empty != checkGuid && deviceInterface.dbcc_classguid != checkGuid)
                     return null;
 
-                var devicePathName = Encoding.Unicode.GetString(oldin.dbcc_name, 0, devicePathSize);
-                return devicePathName;
+                return Encoding.Unicode.GetString(deviceInterface.dbcc_name, 0, devicePathSize);
             }
             return null;
         }
@@ -490,7 +485,7 @@ namespace BarcodePrinter_API.Comm
                 deviceInfoData.cbSize = (UInt32)Marshal.SizeOf(deviceInfoData);
                 // This call is needed for its side effect of filling deviceInfoData, which the
                 // service lookup below depends on.
-                var devicePathName = GetInterfaceDetail(deviceInfoSet, ref deviceInterfaceData, ref deviceInfoData);
+                GetInterfaceDetail(deviceInfoSet, ref deviceInterfaceData, ref deviceInfoData);
 
                 String deviceService = GetDeviceStringProperty(deviceInfoSet, ref deviceInfoData, DeviceManagementApiDeclarations.SPDRP_SERVICE);
                 return 0 == string.Compare(deviceService, "winusb", true);

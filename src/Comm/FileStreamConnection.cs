@@ -145,15 +145,15 @@ namespace BarcodePrinter_API.Comm
 			try
 			{
 				asyncState = (ASyncStateEx)asyncResult.AsyncState;
-                                var streamWriter = asyncState.Stream as System.IO.FileStream;
+                                var fileStream = asyncState.Stream as System.IO.FileStream;
 				// After Close the stream reports CanWrite false, so a late callback skips EndWrite
 				// and Flush.
-				if ((null != streamWriter)
-			   	   && (streamWriter.CanWrite)
+				if ((null != fileStream)
+			   	   && (fileStream.CanWrite)
                                    )
 				{
-						streamWriter.EndWrite(asyncResult);
-						streamWriter.Flush();
+						fileStream.EndWrite(asyncResult);
+						fileStream.Flush();
 				}
 			}
 			catch (InvalidCastException ex)
@@ -269,7 +269,7 @@ namespace BarcodePrinter_API.Comm
 					// BeginWrite returns.
 					m_asyncWriteState.ManualEvent.Reset();
 					m_asyncWriteState.ActiveEx();
-					IAsyncResult asyncResult = m_fileStream.BeginWrite(array, offset, count, m_asyncWriteCallback, m_asyncWriteState);
+					m_fileStream.BeginWrite(array, offset, count, m_asyncWriteCallback, m_asyncWriteState);
 					// A timeout of -1 waits without limit. Values below -1 make WaitOne throw
 					// ArgumentOutOfRangeException, which is reported as an illegal argument.
 					bool timeoutOccured = !m_asyncWriteState.ManualEvent.WaitOne(WriteTimeout, /*exitContext*/ true);

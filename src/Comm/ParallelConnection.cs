@@ -117,7 +117,7 @@ namespace BarcodePrinter_API.Comm
             // is released.
             if (null != m_asyncWriteState)
             {
-              while (!m_asyncWriteState.IsInactiveEx()) Thread.Sleep(10);
+              while (!m_asyncWriteState.IsInactiveEx()) Thread.Sleep(WaitIncrement);
             }
 
             if (null!=m_asyncWriteState) m_asyncWriteState.Dispose();
@@ -153,8 +153,8 @@ namespace BarcodePrinter_API.Comm
     {
       try
       {
-        string[] friendlyNames = new string[0], ports = new string[0];
-        return EnumPort.GetPortNames(EnumPort.SearchType.Parallel, ref friendlyNames, ref ports);
+        string[] friendlyNames = new string[0], deviceIds = new string[0];
+        return EnumPort.GetPortNames(EnumPort.SearchType.Parallel, ref friendlyNames, ref deviceIds);
       }
       catch (Exception ex) { throw new BarcodePrinterGeneralException(ex.Message, ex.InnerException); }
     }
@@ -339,7 +339,7 @@ namespace BarcodePrinter_API.Comm
           m_asyncWriteState.ManualEvent.Reset();
           m_asyncWriteState.ActiveEx();
 
-          System.IAsyncResult Status = m_fStream.BeginWrite(array, offset, count, m_asyncWriteCallback, m_asyncWriteState);
+          m_fStream.BeginWrite(array, offset, count, m_asyncWriteCallback, m_asyncWriteState);
           // A WriteTimeout of InfiniteTimeout (-1) waits until the callback signals.
           bool waitOk = m_asyncWriteState.ManualEvent.WaitOne(WriteTimeout, true);
 

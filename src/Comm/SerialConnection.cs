@@ -32,7 +32,7 @@ namespace BarcodePrinter_API.Comm
         /// </summary>
         public const int InfiniteTimeout = -1;
         /// <summary>
-        /// The default port name is wstring("COM1").
+        /// The default port name is "COM1".
         /// </summary>
         public const string DefaultPortName = "COM1";
         /// <summary>
@@ -204,7 +204,7 @@ namespace BarcodePrinter_API.Comm
             }
 
             /// stopBits
-            if (Enum.IsDefined(typeof(SerialStopBits), stopBits) && ((int)stopBits != 0))
+            if (Enum.IsDefined(typeof(SerialStopBits), stopBits) && (stopBits != SerialStopBits.None))
             {
                 m_stopBits = (StopBits)stopBits;
             }
@@ -375,10 +375,10 @@ namespace BarcodePrinter_API.Comm
         {
             try
             {
-                string[] str = new string[0];
-                string[] str2 = new string[0];
+                string[] descriptions = new string[0];
+                string[] deviceIds = new string[0];
                 // The description and device id arrays are filled by EnumPort but not used here.
-                return EnumPort.GetPortNames(EnumPort.SearchType.Serial, ref str, ref str2);
+                return EnumPort.GetPortNames(EnumPort.SearchType.Serial, ref descriptions, ref deviceIds);
             }
             catch (Exception e)
             {
@@ -425,7 +425,7 @@ namespace BarcodePrinter_API.Comm
         }
 
         /// <summary>
-        /// Serializes SerialConnection members to wstring
+        /// Serializes SerialConnection members to a string
         /// </summary>
         /// <returns></returns>
         public override string ToString()
@@ -629,14 +629,14 @@ namespace BarcodePrinter_API.Comm
             // once without checking for data. On timeout the method returns silently, so the
             // caller must check BytesAvailable itself. While closed, BytesAvailable stays 0, so
             // the full timeout is slept.
-            while (-1 == maxTimeout || 0 < maxTimeout)
+            while (InfiniteTimeout == maxTimeout || 0 < maxTimeout)
             {
                 if (0 != BytesAvailable())
                 {
                     return;
                 }
 
-                if (-1 == maxTimeout)
+                if (InfiniteTimeout == maxTimeout)
                 {
                     Thread.Sleep(interval);
                 }

@@ -339,7 +339,7 @@ namespace BarcodePrinter_API.Comm
                     // Each pair of bytes forms one group; for example, bytes 0x0F and 0xA0 give
                     // "0fa0", or "0FA0" when isLower is false.
                     addressNonTransitional += string.Format(isLower ? "{0:x2}{1:x2}" : "{0:X2}{1:X2}",
-                        Convert.ToInt16(bytes[i]), Convert.ToInt16(bytes[i + 1]));
+                        bytes[i], bytes[i + 1]);
                 }
                 
                 // Link-local addresses should include the scope index, as used by the current device.
@@ -407,11 +407,11 @@ namespace BarcodePrinter_API.Comm
         {
             // Runs on an I/O thread where an exception would have no caller, so failures are
             // stored in ExceptionInfo for Write to rethrow.
-            ASyncStateEx readState = null;
+            ASyncStateEx writeState = null;
             try
             {
-                readState = (ASyncStateEx)asyncResult.AsyncState;
-                if (readState.Stream is NetworkStream netStream && netStream.CanWrite)
+                writeState = (ASyncStateEx)asyncResult.AsyncState;
+                if (writeState.Stream is NetworkStream netStream && netStream.CanWrite)
                 {
                     netStream.EndWrite(asyncResult);
                     netStream.Flush();
@@ -419,19 +419,19 @@ namespace BarcodePrinter_API.Comm
             }
             catch (System.Exception e)
             {
-                if (readState != null)
+                if (writeState != null)
                 {
-                    readState.ExceptionInfo = e;
+                    writeState.ExceptionInfo = e;
                 }
             }
             finally
             {
-                if (readState != null)
+                if (writeState != null)
                 {
                     // Marked inactive before Set, so a writer released by the event already sees
                     // the state as idle.
-                    readState.InactiveEx();
-                    readState.ManualEvent.Set();
+                    writeState.InactiveEx();
+                    writeState.ManualEvent.Set();
                 }
             }
         }
@@ -629,7 +629,7 @@ namespace BarcodePrinter_API.Comm
                     this.m_asyncWriteState.ManualEvent.Reset();
                     this.m_asyncWriteState.ActiveEx();
 
-                    IAsyncResult asyncResult = netStream.BeginWrite(array, offset, count, this.m_asyncWriteCallback, this.m_asyncWriteState);
+                    netStream.BeginWrite(array, offset, count, this.m_asyncWriteCallback, this.m_asyncWriteState);
                     bool callSuccess = this.m_asyncWriteState.ManualEvent.WaitOne(this.WriteTimeout, true);
                     // A failure reported by the callback is checked before the timeout, so it
                     // takes precedence.

@@ -117,10 +117,10 @@ namespace BarcodePrinter_API.Comm
             ListViewItem item;
 
             listView_Address.BeginUpdate();
-            ListView.SelectedListViewItemCollection a = listView_Address.SelectedItems;
-            for (int i = a.Count; i != 0; ) {
+            ListView.SelectedListViewItemCollection selectedItems = listView_Address.SelectedItems;
+            for (int i = selectedItems.Count; i != 0; ) {
                 i--;
-                item = a[i];
+                item = selectedItems[i];
                 item.Checked = isCheck;
             }
             listView_Address.EndUpdate();
@@ -149,9 +149,9 @@ namespace BarcodePrinter_API.Comm
         /// 設定を初期化する．
         /// </summary>
         public void Reset() {    
-            Address = "0.0.0.0";
+            Address = TCPConnection.DefaultAddress;
             AddressList = null;
-            Port = 9100;
+            Port = TCPConnection.DefaultPort;
         }
         #endregion
         #region イベントハンドラ
@@ -208,18 +208,18 @@ namespace BarcodePrinter_API.Comm
                     }
                 }
                 else {
-                    Size s = this.Size;
-                    Point lp = panel1.Location;
+                    Size formSize = this.Size;
+                    Point panelLocation = panel1.Location;
 
                     listView_Address.Visible = false;
 
                     // Without the list, the panel moves to the top and the form shrinks by the
                     // panel's former Y. With the designer's 192, a height of H becomes H - 192.
-                    s.Height -= lp.Y;
-                    lp.Y = 0;
-                    panel1.Location = lp;
+                    formSize.Height -= panelLocation.Y;
+                    panelLocation.Y = 0;
+                    panel1.Location = panelLocation;
 
-                    this.Size = s;
+                    this.Size = formSize;
 
                     button_Add.Visible = false;
                 }
@@ -263,19 +263,19 @@ namespace BarcodePrinter_API.Comm
         /// </summary>
         private void comboBox_Port_KeyPress(object sender, KeyPressEventArgs e) {
             if (char.IsDigit(e.KeyChar)) {
-                ComboBox com = (sender as ComboBox);
-                string text = com.Text;
+                ComboBox comboBox = (sender as ComboBox);
+                string text = comboBox.Text;
 
                 // This builds the text as it would be after this key, replacing any selection, so
                 // the range check sees the result. For example, typing 6 after 6553 gives 65536
                 // and is refused.
-                text = text.Remove(com.SelectionStart, com.SelectionLength);
-                text = text.Insert(com.SelectionStart, e.KeyChar.ToString(CultureInfo.InvariantCulture));
+                text = text.Remove(comboBox.SelectionStart, comboBox.SelectionLength);
+                text = text.Insert(comboBox.SelectionStart, e.KeyChar.ToString(CultureInfo.InvariantCulture));
 
                 // Text that is not a number, such as pasted letters or too many digits, refuses
                 // the key.
-                int intText;
-                if (int.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture, out intText) && intText <= ushort.MaxValue)
+                int port;
+                if (int.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture, out port) && port <= ushort.MaxValue)
                     e.Handled = false;
                 else
                     e.Handled = true;
@@ -377,8 +377,8 @@ namespace BarcodePrinter_API.Comm
             }
 
             try {
-                int intText = Convert.ToInt32(comboBox_Port.Text, 10);
-                if (0 > intText || intText > ushort.MaxValue) {
+                int port = Convert.ToInt32(comboBox_Port.Text, 10);
+                if (0 > port || port > ushort.MaxValue) {
                     throw new Exception();
                 }
             }
@@ -460,18 +460,18 @@ namespace BarcodePrinter_API.Comm
             string key;
 
             listView_Address.BeginUpdate();
-            ListView.SelectedIndexCollection a = listView_Address.SelectedIndices;
+            ListView.SelectedIndexCollection selectedIndices = listView_Address.SelectedIndices;
             // The count is taken once and the first selected index is removed each time, because
             // SelectedIndices shrinks and renumbers after every RemoveAt. With rows 2 and 5
-            // selected, the first pass removes 2, and then the old row 5 appears as a[0] = 4.
-            for (int i = a.Count; i != 0; ) {
-                item = listView_Address.Items[a[0]];
+            // selected, the first pass removes 2, and then the old row 5 appears as selectedIndices[0] = 4.
+            for (int i = selectedIndices.Count; i != 0; ) {
+                item = listView_Address.Items[selectedIndices[0]];
                 // The key is rebuilt from the row's address text and port column, in the same form
                 // used when the row was added, so the matching hash table entry is removed with
                 // the row.
                 key = item.Text + ":" + item.SubItems[1].Text;
                 _addressListTables.Remove(key);
-                listView_Address.Items.RemoveAt(a[0]);
+                listView_Address.Items.RemoveAt(selectedIndices[0]);
                 i--;
             }
             listView_Address.EndUpdate();

@@ -61,7 +61,7 @@ namespace BarcodePrinter_API.Comm {
 				// Empty clears the path; any other value must contain this USB device interface
 				// GUID, matched case-sensitively, or the setter throws. A null value fails on
 				// Length first.
-				if ((0 == value.Length) || (-1 != value.IndexOf(@"a5dcbf10-6530-11d2-901f-00c04fb951ed"))) {
+				if ((0 == value.Length) || (-1 != value.IndexOf(DeviceManagement.USBDeviceUUID))) {
 					this._devicePath = value;
 				} else {
 					throw new BarcodePrinterIllegalArgumentException();
@@ -93,36 +93,36 @@ namespace BarcodePrinter_API.Comm {
 		private void USBSettingForm_Load(object sender, EventArgs e) {
 			// The finally block reselects the current path even if enumeration throws partway.
 			try {
-				ColumnHeader CH1 = new ColumnHeader();
-				CH1.Text = @"Model Name";
-				CH1.TextAlign = HorizontalAlignment.Right;
-				CH1.Width = 150;
-				ColumnHeader CH2 = new ColumnHeader();
-				CH2.Text = @"Hardware ID";
-				CH2.TextAlign = HorizontalAlignment.Left;
-				CH2.Width = 200;
+				ColumnHeader modelNameColumn = new ColumnHeader();
+				modelNameColumn.Text = @"Model Name";
+				modelNameColumn.TextAlign = HorizontalAlignment.Right;
+				modelNameColumn.Width = 150;
+				ColumnHeader hardwareIdColumn = new ColumnHeader();
+				hardwareIdColumn.Text = @"Hardware ID";
+				hardwareIdColumn.TextAlign = HorizontalAlignment.Left;
+				hardwareIdColumn.Width = 200;
 
 				this.listView_DeviceInfo.BeginUpdate();
 				this.listView_DeviceInfo.Columns.Clear();
 				this.listView_DeviceInfo.Items.Clear();
 				this.listView_DeviceInfo.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
-					CH1,
-					CH2
+					modelNameColumn,
+					hardwareIdColumn
 				});
 
-				string[] targets = new string[]{};
-				string[] modelname = new string[]{};
-				string[] paths = USBConnection.GetDevicePaths(ref targets, ref modelname);
+				string[] hardwareIds = new string[]{};
+				string[] modelNames = new string[]{};
+				string[] paths = USBConnection.GetDevicePaths(ref hardwareIds, ref modelNames);
 
-				// targets and modelname must be at least as long as paths.
+				// hardwareIds and modelNames must be at least as long as paths.
 				int i, count = paths.Length;
 				for (i = 0; i < count; i++){
 					ListViewItem item = new ListViewItem();
-					item.Text = modelname[i];
+					item.Text = modelNames[i];
 					// The device path is kept in the tooltip; selection matching and OK both read
 					// it back.
 					item.ToolTipText = paths[i];
-					item.SubItems.Add(targets[i]);
+					item.SubItems.Add(hardwareIds[i]);
 					this.listView_DeviceInfo.Items.Add(item);
 				}
 			} catch {
