@@ -45,7 +45,7 @@ if( LogFile.Enabled )
             this.parent = emulation;
         }
 
-        internal bool __wide2narrow_radio( float radio )
+        internal bool __wide2narrow_ratio( float ratio )
         {
             return true;
         }
@@ -92,7 +92,7 @@ if( LogFile.Enabled )
             // Both operands are floats, so narrow = 0 gives infinity or NaN instead of a
             // divide-by-zero exception. The public callers already require narrow to be at least
             // 1.
-            float radio = ((float)wide) / ((float)narrow);
+            float ratio = ((float)wide) / ((float)narrow);
             switch( type )
             {
                 case PPLBBarCodeType.Code_128_UCC:                                    cmd = "0";      break;
@@ -101,13 +101,13 @@ if( LogFile.Enabled )
                 case PPLBBarCodeType.Code_128_Mode_B:                                 cmd = "1B";     break;
                 case PPLBBarCodeType.Code_128_Mode_C:                                 cmd = "1C";     break;
                 case PPLBBarCodeType.UCC_EAN_128:                               cmd = "1E";     break;
-                case PPLBBarCodeType.Interleaved_2_of_5:                            if( !__wide2narrow_radio( radio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "2";      break;
-                case PPLBBarCodeType.Interleaved_2_of_5_With_Mod_10_Check_Digit:    if( !__wide2narrow_radio( radio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "2C";     break;
-                case PPLBBarCodeType.Interleaved_2_of_5_With_Human_Readable_Check_Digit: if( !__wide2narrow_radio( radio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "2D";     break;
+                case PPLBBarCodeType.Interleaved_2_of_5:                            if( !__wide2narrow_ratio( ratio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "2";      break;
+                case PPLBBarCodeType.Interleaved_2_of_5_With_Mod_10_Check_Digit:    if( !__wide2narrow_ratio( ratio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "2C";     break;
+                case PPLBBarCodeType.Interleaved_2_of_5_With_Human_Readable_Check_Digit: if( !__wide2narrow_ratio( ratio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "2D";     break;
                 case PPLBBarCodeType.German_Post_Code:                                cmd = "2G";     break;
-                case PPLBBarCodeType.Matrix_2_of_5:                                   if( !__wide2narrow_radio( radio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "2M";     break;
-                case PPLBBarCodeType.UPC_Interleaved_2_of_5:                        if( !__wide2narrow_radio( radio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "2U";     break;
-                case PPLBBarCodeType.Code_39:                                         if( !__wide2narrow_radio( radio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "3";      break;
+                case PPLBBarCodeType.Matrix_2_of_5:                                   if( !__wide2narrow_ratio( ratio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "2M";     break;
+                case PPLBBarCodeType.UPC_Interleaved_2_of_5:                        if( !__wide2narrow_ratio( ratio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "2U";     break;
+                case PPLBBarCodeType.Code_39:                                         if( !__wide2narrow_ratio( ratio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "3";      break;
                 case PPLBBarCodeType.Code_39_With_Check_Digit:                        cmd = "3C";     break;
                 case PPLBBarCodeType.Code_93:                                         cmd = "9";      break;
                 case PPLBBarCodeType.EAN_13:                                          cmd = "E30";    break;
@@ -116,7 +116,7 @@ if( LogFile.Enabled )
                 case PPLBBarCodeType.EAN_8:                                           cmd = "E80";    break;
                 case PPLBBarCodeType.EAN_8_2_Digit_Add_on:                            cmd = "E82";    break;
                 case PPLBBarCodeType.EAN_8_5_Digit_Add_on:                            cmd = "E85";    break;
-                case PPLBBarCodeType.Codabar:                                         if( !__wide2narrow_radio( radio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "K";      break;
+                case PPLBBarCodeType.Codabar:                                         if( !__wide2narrow_ratio( ratio ) ) throw new BarcodePrinterIllegalArgumentException(); cmd = "K";      break;
                 case PPLBBarCodeType.Postnet:                                         cmd = "P";      break;
                 case PPLBBarCodeType.UPC_A:                                           cmd = "UA0";    break;
                 case PPLBBarCodeType.UPC_A_2_Digit_Add_on:                            cmd = "UA2";    break;

@@ -218,9 +218,9 @@ public class PPLB_TextUtil {
 
                 // Only the rotated copy is stored. The source bitmap is still disposed separately
                 // afterwards.
-                Bitmap imageRotate2 = BitmapEx.RotateToDegrees(imageSrc, deg);
-                parent.GraphicsUtil.__StoreGraphicEx(imageRotate2, imagename);
-                imageRotate2.Dispose();
+                Bitmap imageRotate = BitmapEx.RotateToDegrees(imageSrc, deg);
+                parent.GraphicsUtil.__StoreGraphicEx(imageRotate, imagename);
+                imageRotate.Dispose();
                 imageSrc.Dispose();
             }
             catch {

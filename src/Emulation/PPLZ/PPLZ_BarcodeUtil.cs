@@ -52,7 +52,7 @@ namespace BarcodePrinter_API
                 //
                 // function to check CWh parameter
 
-                internal bool __wide2narrow_radio(float radio)
+                internal bool __wide2narrow_ratio(float ratio)
                 {
                     // This always returns true, so the ratio checks in PrintOneDBarcode never
                     // reject a call.
@@ -114,7 +114,7 @@ namespace BarcodePrinter_API
                         throw new BarcodePrinterIllegalArgumentException(); //force exit 
 
                     // The ratio is found before the type is checked because several symbologies
-                    // pass it to __wide2narrow_radio. narrow is at least 1 here, so there is no
+                    // pass it to __wide2narrow_ratio. narrow is at least 1 here, so there is no
                     // division by zero; for example wide 5 and narrow 2 give 2.5, written as "2.5"
                     // in ^BY.
                     float __cwh = (float)wide / (float)narrow;
@@ -169,7 +169,7 @@ namespace BarcodePrinter_API
                                 // The nested ifs set __err when any of p1, p2 or p3 is not Y or N;
                                 // the ratio check that comes first never fails.
                                 bool __err = false;
-                                if (__wide2narrow_radio(__cwh))
+                                if (__wide2narrow_ratio(__cwh))
                                     if (p1 == 'Y' || p1 == 'N')
                                         if (p2 == 'Y' || p2 == 'N')
                                             if (p3 == 'Y' || p3 == 'N')
@@ -196,7 +196,7 @@ namespace BarcodePrinter_API
                         case 'U':
                             {
                                 if ('2' == __type)
-                                    if (!__wide2narrow_radio(__cwh))
+                                    if (!__wide2narrow_ratio(__cwh))
                                         throw new BarcodePrinterIllegalArgumentException(); //force exit 
 
                                 bool __err = false;
@@ -226,7 +226,7 @@ namespace BarcodePrinter_API
                         case 'S':
                             {
                                 if (('I' == __type || 'J' == __type))
-                                    if (!__wide2narrow_radio(__cwh))
+                                    if (!__wide2narrow_ratio(__cwh))
                                         throw new BarcodePrinterIllegalArgumentException(); //force exit 
 
                                 if (!((p1 == 'Y' || p1 == 'N') && (p2 == 'Y' || p2 == 'N')))
@@ -262,7 +262,7 @@ namespace BarcodePrinter_API
                             }
                         case 'K':
                             {
-                                if (!__wide2narrow_radio(__cwh))
+                                if (!__wide2narrow_ratio(__cwh))
                                     throw new BarcodePrinterIllegalArgumentException(); //force exit 
 
                                 // p1 must be 'N'. p4 and p5 take the same set of start and stop
@@ -277,7 +277,7 @@ namespace BarcodePrinter_API
                             }
                         case 'L':
                             {
-                                if (!__wide2narrow_radio(__cwh))
+                                if (!__wide2narrow_ratio(__cwh))
                                     throw new BarcodePrinterIllegalArgumentException(); //force exit 
 
                                 if (!(p1 == 'Y' || p1 == 'N'))
@@ -288,7 +288,7 @@ namespace BarcodePrinter_API
                             }
                         case 'M':
                             {
-                                if (!__wide2narrow_radio(__cwh))
+                                if (!__wide2narrow_ratio(__cwh))
                                     throw new BarcodePrinterIllegalArgumentException(); //force exit 
 
                                 // p1 picks the mode from A to D and comes before the height, as in
@@ -319,10 +319,10 @@ namespace BarcodePrinter_API
                     if ('C' == __type && (1 < data.Length && 0x3E == data[0] && 0x39 == data[1])) //if data start with ">9"
                     {
                         int i, ch;
-                        string __lcmd = "";
+                        string __fieldData = "";
 
-                        __lcmd += ((Char)data[0]).ToString();
-                        __lcmd += ((Char)data[1]).ToString();
+                        __fieldData += ((Char)data[0]).ToString();
+                        __fieldData += ((Char)data[1]).ToString();
                         for (i = 2; i < data.Length; i++)
                         {
                             if (data[i] >= 0x20 && data[i] <= 0x5F)
@@ -333,9 +333,9 @@ namespace BarcodePrinter_API
                             // The "00" format gives two digits only while the value stays below
                             // 100; a byte of 0x60 or more maps to 0xA0 or more and gives three or
                             // more digits.
-                            __lcmd += ch.ToString("00", CultureInfo.InvariantCulture);
+                            __fieldData += ch.ToString("00", CultureInfo.InvariantCulture);
                         }
-                        BarcodePrinter_API.Util.Out.CopyToBuffer(__lcmd, parent.queueBuf);
+                        BarcodePrinter_API.Util.Out.CopyToBuffer(__fieldData, parent.queueBuf);
                     }
                     else
                         BarcodePrinter_API.Util.Out.CopyToBuffer(data, 0x00, data.Length, parent.queueBuf); //add data field
@@ -343,15 +343,15 @@ namespace BarcodePrinter_API
                     //execute
                     if (0 != increase)
                     {
-                        string __mcmd, __scmd;
+                        string __mask, __step;
                         // __SFcommand gets the same data bytes that were sent in the field, so the
                         // mask and step it returns match the printed serial value.
-                        PPLZ_InternalFun.__SFcommand(data, increase, out __mcmd, out __scmd);
+                        PPLZ_InternalFun.__SFcommand(data, increase, out __mask, out __step);
 
                         // The ^SF command comes after the field data and before ^FS. A negative
                         // increase puts a '-' before the step string, so the step string from
                         // __SFcommand carries no sign of its own.
-                        __cmd = "^SF" + __mcmd + "," + ((increase < 0) ? "-" : "") + __scmd + "^FS\r\n";
+                        __cmd = "^SF" + __mask + "," + ((increase < 0) ? "-" : "") + __step + "^FS\r\n";
                     }
                     else
                         __cmd = "^FS\r\n";
@@ -424,10 +424,10 @@ namespace BarcodePrinter_API
                     //execute
                     if (0 != increase)
                     {
-                        string __mcmd, __scmd;
-                        PPLZ_InternalFun.__SFcommand(data, increase, out __mcmd, out __scmd);
+                        string __mask, __step;
+                        PPLZ_InternalFun.__SFcommand(data, increase, out __mask, out __step);
 
-                        __cmd = "^SF" + __mcmd + "," + ((increase < 0) ? "-" : "") + __scmd + "^FS\r\n";
+                        __cmd = "^SF" + __mask + "," + ((increase < 0) ? "-" : "") + __step + "^FS\r\n";
                     }
                     else
                         __cmd = "^FS\r\n";
@@ -475,24 +475,24 @@ namespace BarcodePrinter_API
                     if (!Enum.IsDefined(typeof(PPLZQRCodeErrCorrect), errCorrect))
                         throw new BarcodePrinterIllegalArgumentException(); //force exit 
 
-                    char __errObj = Convert.ToChar(errCorrect);
+                    char __errCorrect = Convert.ToChar(errCorrect);
                     string __cmd = "^FO" + x.ToString() + "," + y.ToString();
                     // The first ^BQ field is always 'N'; only the model and magnification come
                     // from the caller.
                     __cmd += "^BQN," + __model.ToString() + "," + magnification.ToString();
 
                     //execute
-                    __cmd += "^FD" + __errObj.ToString() + "A,";
+                    __cmd += "^FD" + __errCorrect.ToString() + "A,";
                     BarcodePrinter_API.Util.Out.CopyToBuffer(__cmd, parent.queueBuf); //add command:^FD
                     BarcodePrinter_API.Util.Out.CopyToBuffer(data, 0x00, data.Length, parent.queueBuf); //add data field
 
                     //execute
                     if (0 != increase)
                     {
-                        string __mcmd, __scmd;
-                        PPLZ_InternalFun.__SFcommand(data, increase, out __mcmd, out __scmd);
+                        string __mask, __step;
+                        PPLZ_InternalFun.__SFcommand(data, increase, out __mask, out __step);
 
-                        __cmd = "^SF" + __mcmd + "," + ((increase < 0) ? "-" : "") + __scmd + "^FS\r\n";
+                        __cmd = "^SF" + __mask + "," + ((increase < 0) ? "-" : "") + __step + "^FS\r\n";
                     }
                     else
                         __cmd = "^FS\r\n";
@@ -561,10 +561,10 @@ namespace BarcodePrinter_API
                     //execute
                     if (0 != increase)
                     {
-                        string __mcmd, __scmd;
-                        PPLZ_InternalFun.__SFcommand(data, increase, out __mcmd, out __scmd);
+                        string __mask, __step;
+                        PPLZ_InternalFun.__SFcommand(data, increase, out __mask, out __step);
 
-                        __cmd = "^SF" + __mcmd + "," + ((increase < 0) ? "-" : "") + __scmd + "^FS\r\n";
+                        __cmd = "^SF" + __mask + "," + ((increase < 0) ? "-" : "") + __step + "^FS\r\n";
                     }
                     else
                         __cmd = "^FS\r\n";
@@ -626,10 +626,10 @@ namespace BarcodePrinter_API
                     //execute
                     if (0 != increase)
                     {
-                        string __mcmd, __scmd;
-                        PPLZ_InternalFun.__SFcommand(data, increase, out __mcmd, out __scmd);
+                        string __mask, __step;
+                        PPLZ_InternalFun.__SFcommand(data, increase, out __mask, out __step);
 
-                        __cmd = "^SF" + __mcmd + "," + ((increase < 0) ? "-" : "") + __scmd + "^FS\r\n";
+                        __cmd = "^SF" + __mask + "," + ((increase < 0) ? "-" : "") + __step + "^FS\r\n";
                     }
                     else
                         __cmd = "^FS\r\n";
@@ -685,10 +685,10 @@ namespace BarcodePrinter_API
                     //execute
                     if (0 != increase)
                     {
-                        string __mcmd, __scmd;
-                        PPLZ_InternalFun.__SFcommand(data, increase, out __mcmd, out __scmd);
+                        string __mask, __step;
+                        PPLZ_InternalFun.__SFcommand(data, increase, out __mask, out __step);
 
-                        __cmd = "^SF" + __mcmd + "," + ((increase < 0) ? "-" : "") + __scmd + "^FS\r\n";
+                        __cmd = "^SF" + __mask + "," + ((increase < 0) ? "-" : "") + __step + "^FS\r\n";
                     }
                     else
                         __cmd = "^FS\r\n";
@@ -817,10 +817,10 @@ namespace BarcodePrinter_API
                     //execute
                     if (0 != increase)
                     {
-                        string __mcmd, __scmd;
-                        PPLZ_InternalFun.__SFcommand(data, increase, out __mcmd, out __scmd);
+                        string __mask, __step;
+                        PPLZ_InternalFun.__SFcommand(data, increase, out __mask, out __step);
 
-                        __cmd = "^SF" + __mcmd + "," + ((increase < 0) ? "-" : "") + __scmd + "^FS\r\n";
+                        __cmd = "^SF" + __mask + "," + ((increase < 0) ? "-" : "") + __step + "^FS\r\n";
                     }
                     else
                         __cmd = "^FS\r\n";

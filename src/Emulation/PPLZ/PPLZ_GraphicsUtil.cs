@@ -112,18 +112,18 @@ namespace BarcodePrinter_API.Emulation.PPLZ
             byte[] arrDes_Compress_Data = new byte[BytesCountPerLine * 4];
 
             //two line buffers, current and previous, each with one extra byte at the end
-            List<byte[]> arrPointts = new List<byte[]>();
+            List<byte[]> arrLines = new List<byte[]>();
 
             // The two row buffers take turns as current and previous row; the extra last byte is a
             // sentinel slot used by the run scan.
-            arrPointts.Add(new byte[BytesCountPerLine * 2 + 1]);
-            arrPointts.Add(new byte[BytesCountPerLine * 2 + 1]);
+            arrLines.Add(new byte[BytesCountPerLine * 2 + 1]);
+            arrLines.Add(new byte[BytesCountPerLine * 2 + 1]);
             // The previous-row buffer is filled with 255 below, a value a hex character never has,
             // so the first row can never be written as ':'.
-            arrDes = arrPointts[1];
+            arrDes = arrLines[1];
 
             //initial previous line
-            arrDes.SetValueAll((byte)255);
+            arrDes.SetValueAll(255);
 
             // The row length from the data must match the padded width of a 1-bit row, or rows
             // would be split at the wrong places.
@@ -133,18 +133,18 @@ namespace BarcodePrinter_API.Emulation.PPLZ
                 for (int start_pos = 0, j = 0; j < height; j++, start_pos += BytesCountPerLine)
                 {
                     //current line and previous line
-                    arrSrc = arrPointts[(j + 0) % 2];
+                    arrSrc = arrLines[(j + 0) % 2];
                     // On even and odd rows the indices swap, so arrDes still holds the hex of row
                     // j-1 while row j is written into arrSrc.
-                    arrDes = arrPointts[(j + 1) % 2];
+                    arrDes = arrLines[(j + 1) % 2];
 
                     ByteArrayConverter.ToHexArray(monodata, start_pos, BytesCountPerLine, arrSrc, 0);
 
                     //reset the last byte in arrSrc & arrDes
-                    arrSrc[arrSrc.Length - 1] = (byte)0;
+                    arrSrc[arrSrc.Length - 1] = 0;
                     // Both sentinels are zeroed before the comparison, so a value left over from
                     // the last run scan cannot make equal rows look different.
-                    arrDes[arrDes.Length - 1] = (byte)0;
+                    arrDes[arrDes.Length - 1] = 0;
 
                     //same as previous line
                     if (arrSrc.ArraysEqual(arrDes))
@@ -154,12 +154,12 @@ namespace BarcodePrinter_API.Emulation.PPLZ
                     else
                     {
                         int elemLength = 0, countRpt = 1;
-                        int counta = BytesCountPerLine * 2;
+                        int hexLength = BytesCountPerLine * 2;
 
                         // The sentinel is set to differ from the last hex character, so the loop
-                        // reaches a mismatch at i == counta and flushes the final run.
-                        arrSrc[counta] = (byte)(arrSrc[counta - 1] + 1);
-                        for (int i = 1; i <= counta; i++)
+                        // reaches a mismatch at i == hexLength and flushes the final run.
+                        arrSrc[hexLength] = (byte)(arrSrc[hexLength - 1] + 1);
+                        for (int i = 1; i <= hexLength; i++)
                         {
                             // compute numbers of the same byte in this line
                             //
@@ -204,15 +204,15 @@ namespace BarcodePrinter_API.Emulation.PPLZ
                         }
                         //end of loop
 
-                        if ((double)elemLength / counta < 0.9)
+                        if ((double)elemLength / hexLength < 0.9)
                         {
-                            // Otherwise the row is written as plain hex of counta characters, with
+                            // Otherwise the row is written as plain hex of hexLength characters, with
                             // no repeat letters.
                             ms.Write(arrDes_Compress_Data, 0, elemLength);
                         }
                         else //uncompress
                         {
-                            ms.Write(arrSrc, 0, counta);
+                            ms.Write(arrSrc, 0, hexLength);
                         }
                     }
                 }
@@ -236,12 +236,10 @@ namespace BarcodePrinter_API.Emulation.PPLZ
             switch (formatType)
             {
                 case PPLZDataFormat.Hex:
-                    tmpArray = ByteArrayConverter.ToHexArray(monodata);
-                    return tmpArray;
+                    return ByteArrayConverter.ToHexArray(monodata);
 
                 case PPLZDataFormat.Hex_Compressed:
-                    tmpArray = __GetHexCompressArray(monodata, width, height);
-                    return tmpArray;
+                    return __GetHexCompressArray(monodata, width, height);
 
                 case PPLZDataFormat.Base64:
 
@@ -347,12 +345,12 @@ namespace BarcodePrinter_API.Emulation.PPLZ
 
         internal void __PrintGraphic(int x, int y, Bitmap bitmap, PPLZDataFormat formatType)
         {
-            byte[] orignial_data = new byte[0];
-            if (!BitmapEx.ConvertColorToMono(bitmap, ref orignial_data))
+            byte[] original_data = new byte[0];
+            if (!BitmapEx.ConvertColorToMono(bitmap, ref original_data))
             {
                 throw new BarcodePrinterGeneralException();
             }
-            byte[] formated_data = __GetGraphicArray(orignial_data, bitmap.Width, bitmap.Height, formatType);
+            byte[] formatted_data = __GetGraphicArray(original_data, bitmap.Width, bitmap.Height, formatType);
 
 #pragma warning disable S1854
             // The per-row byte count is the last ^GF parameter and must match the row size used
@@ -370,12 +368,12 @@ namespace BarcodePrinter_API.Emulation.PPLZ
                     // In the "A" (ASCII) form, both counts are the raw mono byte count; the hex
                     // text itself is longer. B64 and Z64 data stand in for the hex in this form.
                     out_str = String.Format(CultureInfo.InvariantCulture, "^FO{0},{1}^GF{2},{3},{4},{5},",
-                        x, y, "A", orignial_data.Length, orignial_data.Length, BytesCountPerLine);
+                        x, y, "A", original_data.Length, original_data.Length, BytesCountPerLine);
                     break;
             }
 
             Out.CopyToBuffer(out_str, parent.queueBuf);
-            Out.AppendtoBuffer(formated_data, parent.queueBuf);
+            Out.AppendtoBuffer(formatted_data, parent.queueBuf);
 
             out_str = "\r\n";
             Out.CopyToBuffer(out_str, parent.queueBuf);

@@ -265,22 +265,22 @@ public class PPLZ_TextUtil {
 		if ( increase != 0 ) {
 			// The field data is already queued, so ^SF is placed after the text and before the
 			// closing ^FS.
-			string ratioH;
-			string ratioV;
+			string mask;
+			string step;
 			PPLZ_InternalFun.__SFcommand(
 				data,
 				increase,
-				out ratioH,
-				out ratioV
+				out mask,
+				out step
 			);
 
-			tmp = "^SF" + ratioH + ",";
-			// Only the vertical ratio carries the sign, so a negative increase emits
-			// "^SF<h>,-<v>".
+			tmp = "^SF" + mask + ",";
+			// Only the step carries the sign, so a negative increase emits
+			// "^SF<mask>,-<step>".
 			if ( increase < 0 ) {
 				tmp += "-";
 			}
-			tmp += ratioV;
+			tmp += step;
 			tmp += "^FS" + "\r\n";
 		} else {
 			tmp = "^FS" + "\r\n";
