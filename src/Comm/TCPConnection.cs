@@ -42,7 +42,7 @@ namespace BarcodePrinter_API.Comm
                 m_writeTimeout = value;
                 if (m_tcpClient != null)
                 {
-                    m_tcpClient.SendTimeout = (value == InfiniteTimeout) ? 0 : value;
+                    m_tcpClient.SendTimeout = ClientTimeout(value);
                 }
             }
         }
@@ -55,10 +55,14 @@ namespace BarcodePrinter_API.Comm
                 m_readTimeout = value;
                 if (m_tcpClient != null)
                 {
-                    m_tcpClient.ReceiveTimeout = (value == InfiniteTimeout) ? 0 : value;
+                    m_tcpClient.ReceiveTimeout = ClientTimeout(value);
                 }
             }
         }
+        /// <summary>
+        /// TcpClient takes 0, not InfiniteTimeout, for no timeout.
+        /// </summary>
+        private static int ClientTimeout(int timeout) => (timeout == InfiniteTimeout) ? 0 : timeout;
         public bool CanWrite => true;
         public bool CanRead => true;
         public bool IsConnected
@@ -506,8 +510,8 @@ namespace BarcodePrinter_API.Comm
             {
                 // The socket family must match Address or the connect fails.
                 m_tcpClient = new TcpClient(Address.AddressFamily);
-                m_tcpClient.SendTimeout = (WriteTimeout == InfiniteTimeout) ? 0 : WriteTimeout;
-                m_tcpClient.ReceiveTimeout = (ReadTimeout == InfiniteTimeout) ? 0 : ReadTimeout;
+                m_tcpClient.SendTimeout = ClientTimeout(WriteTimeout);
+                m_tcpClient.ReceiveTimeout = ClientTimeout(ReadTimeout);
                 // Turning off Nagle's algorithm sends short printer commands at once instead of
                 // holding them to combine with later data.
                 m_tcpClient.Client.NoDelay = true;
